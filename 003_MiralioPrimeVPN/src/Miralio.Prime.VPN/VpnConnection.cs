@@ -5,6 +5,7 @@ using Atom.SDK.Core.Models;
 using Atom.SDK.Net;
 using Miralio.Prime.Core.Enumerations;
 using Miralio.Prime.Core.Helpers;
+using Miralio.Prime.Core.Log;
 using Miralio.Prime.Core.Managers;
 using Miralio.Prime.Core.VPN;
 using Miralio.Prime.Core.VPN.Strategies;
@@ -93,7 +94,7 @@ namespace Miralio.Prime.VPN
             if (!IsInitialized && !IsInitializing)
                 Initialize();
 
-            while (IsInitializing) ;
+            System.Threading.SpinWait.SpinUntil(() => !IsInitializing);
 
             if (vpnStrategy == null)
                 throw new ArgumentException("Invalid VPN strategy used");

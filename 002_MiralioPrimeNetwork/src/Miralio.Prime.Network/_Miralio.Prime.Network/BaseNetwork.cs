@@ -2,11 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.IO;
+using System.Linq;
 
 using Miralio.Prime.Core.Helpers;
 using Miralio.Prime.Core.Providers;
 using Miralio.Prime.Core.INetwork;
 using Miralio.Prime.Core.Enumerations;
+using Miralio.Prime.Core.Models;
 
 namespace Miralio.Prime.Network
 {
@@ -112,6 +114,18 @@ namespace Miralio.Prime.Network
 
             // make a request
             return await Request<T>(WebRequestMethod.GET);
+        }
+
+        /// <summary>
+        /// Send get request to a method of the API
+        /// </summary>
+        protected virtual async Task<T> GetAsync<T>(int method, int version, IDictionary<string, string> headers, List<QueryParam> query)
+        {
+            // the query as the request's parameters
+            var parameters = query.ToDictionary(x => x.Name, x => (object)x.Value);
+
+            // make a request
+            return await Get<T>(Links.BaseUri + "/api/" + method + "/" + version, parameters, headers);
         }
 
         /// <summary>

@@ -1,11 +1,11 @@
 using Miralio.Prime.Core.INetwork;
 using Miralio.Prime.Core.Log;
+using Miralio.Prime.Core.Managers;
 using Miralio.Prime.Core.Models;
 using System.Runtime.CompilerServices;
-using Miralio.Prime.Core.INetwork.NetworkOptions;
 using System.Security.Cryptography;
 using Newtonsoft.Json;
-using Miralio.Prime.Core.INetwork.NetworkOptions.Options;
+using AssemblyIntegrity;
 
 [assembly: DependencyAssembly(typeof(Miralio.Prime.Network.NetworkManager))]
 
@@ -16,6 +16,12 @@ namespace Miralio.Prime.Network
         [MethodImpl(MethodImplOptions.NoOptimization | MethodImplOptions.NoInlining)]
         internal static void RegisterDependencies()
         {
+            // verify the assembly before anything is registered
+            IntegrityVerifier.VerifyIntegrity();
+
+            // register the networks
+            DIManager.RegisterSingleton<ILocationNetwork, LocationNetwork>();
+            DIManager.RegisterSingleton<IDataNetwork, DataNetwork>();
         }       
     }
 }
