@@ -10,7 +10,7 @@ namespace AssemblyIntegrity
 	{
 		#region Variables
 
-		// The provider that holds the bundled public key, set once verified.
+		// The provider that holds the bundled public key, set by the first verification.
 		private static RSACryptoServiceProvider rsaProvider;
 
 		// The assembly whose resource holds the public key.
