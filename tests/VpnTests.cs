@@ -6,6 +6,7 @@ using Miralio.Prime.Core.VPN.Strategies;
 using Miralio.Prime.VPN;
 using System;
 using System.Collections.Concurrent;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Miralio.Prime.Tests
@@ -51,6 +52,17 @@ namespace Miralio.Prime.Tests
             vpn.Connect(new CountryStrategy(null, new ProtocolModel { Name = "UDP" }));
             var refused = Next();
             Assert.Equal((VpnState.Disconnected, "Country and protocol are required", 5001), (refused.State, refused.Message, refused.ErrorCode));
+        }
+
+        [Fact]
+        public void Connect_ReturnsAndReportsTheDialErrorWhenTheSdkFailsToInitialize()
+        {
+            DIManager.RegisterInstance(new VpnConfiguration { Key = "", Username = "user", Hunter = "password" });
+            var vpn = DIManager.Get<IVpnConnection>();
+
+            Assert.True(Task.Run(() => vpn.Connect(new CountryStrategy(new CountryModel { Name = "US" }, new ProtocolModel { Name = "UDP" }))).Wait(5000));
+            var refused = Next();
+            Assert.Equal((VpnState.Disconnected, "Atom is not initialized"), (refused.State, refused.Message));
         }
 
         private VpnCallback Next()

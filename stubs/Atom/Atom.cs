@@ -1,5 +1,6 @@
 // Stand-in for the Atom VPN SDK, the maker's own, with its VPN device and servers: only the members that
-// VpnConnection and VpnManager use. No tunnel is made: Connect answers from the request and the credentials.
+// VpnConnection and VpnManager use. No tunnel is made: Connect answers from the secret key, the request and
+// the credentials.
 using Atom.Core.Models;
 using Atom.SDK.Core;
 using Atom.SDK.Core.CustomEventArgs;
@@ -118,6 +119,7 @@ namespace Atom.SDK.Net
     public class AtomManager
     {
         private ConnectionDetails _details;
+        private bool _initialized;
 
         #region Properties
 
@@ -138,24 +140,26 @@ namespace Atom.SDK.Net
         #endregion
 
         /// <summary>
-        /// Create the manager; AtomInitialized is raised on another thread once it is ready
+        /// Create the manager; AtomInitialized is raised on another thread once it is ready, a failure without a secret key
         /// </summary>
         public static AtomManager Initialize(AtomConfiguration configuration)
         {
-            var manager = new AtomManager();
-            Task.Delay(500).ContinueWith(_ => manager.AtomInitialized?.Invoke(manager, new AtomInitializedEventArgs { IsInitializedSuccessfully = true }));
+            var manager = new AtomManager { _initialized = !string.IsNullOrEmpty(configuration.SecretKey) };
+            var error = manager._initialized ? null : new AtomException("Secret key is required", 5000);
+            Task.Delay(500).ContinueWith(_ => manager.AtomInitialized?.Invoke(manager, new AtomInitializedEventArgs { IsInitializedSuccessfully = manager._initialized, Exception = error }));
             return manager;
         }
 
         /// <summary>
-        /// Connect with the properties: a dial error without a country, a protocol or credentials
+        /// Connect with the properties: a dial error when not initialized, or without a country, a protocol or credentials
         /// </summary>
         public void Connect(VPNProperties properties)
         {
             _details = new ConnectionDetails { Country = properties.Country, Protocol = properties.Protocol };
 
             // refuse a request that lacks what it needs
-            var error = properties.Country == null || properties.Protocol == null ? new AtomException("Country and protocol are required", 5001)
+            var error = !_initialized ? new AtomException("Atom is not initialized", 5000)
+                : properties.Country == null || properties.Protocol == null ? new AtomException("Country and protocol are required", 5001)
                 : string.IsNullOrEmpty(Credentials?.Username) || string.IsNullOrEmpty(Credentials.Password) ? new AtomException("Credentials are required", 5002)
                 : null;
             if (error != null)

@@ -1,7 +1,7 @@
 #!/bin/sh
 # Start for SplitTunnelFix (sp.exe) under Mono, on stand-ins for Windows. Lays out the app folder in a fresh
 # temporary folder: blank driver placeholders, the nfregdrv.exe stand-in at sp/release and as the one file name
-# 'sp\release\nfregdrv.exe' that Mono checks first, sysnative/drivers, and a Mono registry whose ProductName is
+# 'sp\release\nfregdrv.exe' that Mono checks first, System32/drivers, and a Mono registry whose ProductName is
 # the argument. Runs sp.exe there with the sc stand-in on the PATH, then prints the calls and the installed driver.
 # Usage: stubs/windows/run-sp.sh "Windows 10 Pro"
 set -e
@@ -18,11 +18,11 @@ for os in windows7 windows8; do
 done
 
 # the tool, the Windows drivers folder and the registry
-mkdir -p sp/release sysnative/drivers "registry/LocalMachine/software/microsoft/windows nt/currentversion"
+mkdir -p sp/release System32/drivers "registry/LocalMachine/software/microsoft/windows nt/currentversion"
 cp "$here/nfregdrv.exe" sp/release/nfregdrv.exe
 ln -s sp/release/nfregdrv.exe 'sp\release\nfregdrv.exe'
 printf '<values><value name="ProductName" type="string">%s</value></values>\n' "$1" > "registry/LocalMachine/software/microsoft/windows nt/currentversion/values.xml"
 
 PATH="$here:$PATH" MONO_REGISTRY_PATH="$app/registry" mono "$here/../../004_sp/src/sp/bin/Release/net48/sp.exe"
 cat calls.log
-echo "installed: $(cat sysnative/drivers/avpndriver.sys)"
+echo "installed: $(cat System32/drivers/avpndriver.sys)"

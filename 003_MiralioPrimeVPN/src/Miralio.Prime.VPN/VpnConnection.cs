@@ -85,6 +85,7 @@ namespace Miralio.Prime.VPN
                 return;
             }
 
+            IsInitializing = false;
             Logger.Log(e?.Exception);
             Logger.Log($"Error occured in Initialization. Spent {seconds} seconds.");
         }

@@ -12,7 +12,7 @@ namespace SplitTunnelFix
         {
             Console.WriteLine("Preparing\n");
             string sourceFile = Path.Combine("sp", "driver", GetOSName(), Environment.Is64BitOperatingSystem ? "amd64" : "i386", "avpndriver.sys");
-            string destinationFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Windows), "sysnative", "drivers", "avpndriver.sys");
+            string destinationFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Windows), Environment.Is64BitProcess == Environment.Is64BitOperatingSystem ? "System32" : "sysnative", "drivers", "avpndriver.sys");
             Utilities.ExecuteProcessAndWait("sc", "stop avpndriver");
             Utilities.ExecuteProcessAndWait("sp\\release\\nfregdrv.exe", "-u avpndriver");
 
