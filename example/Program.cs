@@ -32,7 +32,7 @@ namespace Miralio.Prime.Example
             Links.BaseUri = args[0];
             var telemetry = DIManager.Get<ITelemetryManager>();
             telemetry.Initialize(args[1]);
-            DIManager.RegisterInstance(new VpnConfiguration { Key = args[2], Username = args[3], Hunter = args[4] });
+            DIManager.RegisterInstance(new VpnConfiguration { Key = args[2], Username = args[3], Password = args[4] });
             var disconnected = new ManualResetEventSlim();
             DIManager.RegisterInstance(new VpnCallback(update =>
             {

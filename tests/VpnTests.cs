@@ -18,7 +18,7 @@ namespace Miralio.Prime.Tests
         public VpnTests()
         {
             // the host's part: the configuration and the callback, then the VPN registered
-            DIManager.RegisterInstance(new VpnConfiguration { Key = "atom-secret", Username = "user", Hunter = "password" });
+            DIManager.RegisterInstance(new VpnConfiguration { Key = "atom-secret", Username = "user", Password = "password" });
             DIManager.RegisterInstance(new VpnCallback(_updates.Add));
             VpnManager.RegisterDependencies();
         }
@@ -57,7 +57,7 @@ namespace Miralio.Prime.Tests
         [Fact]
         public void Connect_ReturnsAndReportsTheDialErrorWhenTheSdkFailsToInitialize()
         {
-            DIManager.RegisterInstance(new VpnConfiguration { Key = "", Username = "user", Hunter = "password" });
+            DIManager.RegisterInstance(new VpnConfiguration { Key = "", Username = "user", Password = "password" });
             var vpn = DIManager.Get<IVpnConnection>();
 
             Assert.True(Task.Run(() => vpn.Connect(new CountryStrategy(new CountryModel { Name = "US" }, new ProtocolModel { Name = "UDP" }))).Wait(5000));

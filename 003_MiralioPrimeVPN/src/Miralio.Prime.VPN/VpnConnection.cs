@@ -106,7 +106,7 @@ namespace Miralio.Prime.VPN
 
             VPNProperties vpnProperties = Mapper.Map<VpnProperties, VPNProperties>(strategyProperties);
 
-            AtomManager.Credentials = new Credentials(Configuration.Username, Configuration.Hunter);
+            AtomManager.Credentials = new Credentials(Configuration.Username, Configuration.Password);
             AtomManager.Connect(vpnProperties);
         }
 

@@ -28,6 +28,6 @@ namespace Miralio.Prime.Core.VPN
         /// <summary>
         /// Get/Set the password
         /// </summary>
-        public string Hunter { get; set; }
+        public string Password { get; set; }
     }
 }
