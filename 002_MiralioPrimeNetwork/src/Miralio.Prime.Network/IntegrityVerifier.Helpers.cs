@@ -70,7 +70,7 @@ namespace AssemblyIntegrity
 			return Type.GetTypeFromHandle(handle);
 		}
 
-		private static object GetLocation(Assembly assembly)
+		private static string GetLocation(Assembly assembly)
 		{
 			return assembly.Location;
 		}
@@ -95,7 +95,7 @@ namespace AssemblyIntegrity
 			return name.Name;
 		}
 
-		private static object Concat(string first, string second)
+		private static string Concat(string first, string second)
 		{
 			return string.Concat(first, second);
 		}
@@ -109,22 +109,22 @@ namespace AssemblyIntegrity
 
 		#region Resource
 
-		private static object GetManifestResourceStream(Assembly assembly, string name)
+		private static Stream GetManifestResourceStream(Assembly assembly, string name)
 		{
 			return assembly.GetManifestResourceStream(name);
 		}
 
-		private static Stream GetBaseStream(EmbeddedResourceStream resource)
+		private static Stream GetBaseStream(BinaryReader resource)
 		{
 			return resource.BaseStream;
 		}
 
-		private static object ReadResourceBytes(EmbeddedResourceStream resource, int count)
+		private static byte[] ReadResourceBytes(BinaryReader resource, int count)
 		{
 			return resource.ReadBytes(count);
 		}
 
-		private static void CloseResource(EmbeddedResourceStream resource)
+		private static void CloseResource(BinaryReader resource)
 		{
 			resource.Close();
 		}
@@ -133,7 +133,7 @@ namespace AssemblyIntegrity
 
 		#region Streams
 
-		private static object CreateMemoryStream()
+		private static Stream CreateMemoryStream()
 		{
 			return new MemoryStream();
 		}
@@ -183,7 +183,7 @@ namespace AssemblyIntegrity
 			return reader.ReadUInt32();
 		}
 
-		private static object ReadBytes(BinaryReader reader, int count)
+		private static byte[] ReadBytes(BinaryReader reader, int count)
 		{
 			return reader.ReadBytes(count);
 		}
@@ -192,7 +192,7 @@ namespace AssemblyIntegrity
 
 		#region Cryptography
 
-		private static object CreateSymmetricAlgorithm()
+		private static SymmetricAlgorithm CreateSymmetricAlgorithm()
 		{
 			return Aes.Create();
 		}
@@ -202,7 +202,7 @@ namespace AssemblyIntegrity
 			algorithm.Mode = mode;
 		}
 
-		private static object CreateDecryptor(SymmetricAlgorithm algorithm, byte[] key, byte[] iv)
+		private static ICryptoTransform CreateDecryptor(SymmetricAlgorithm algorithm, byte[] key, byte[] iv)
 		{
 			return algorithm.CreateDecryptor(key, iv);
 		}
@@ -227,12 +227,12 @@ namespace AssemblyIntegrity
 			rsa.FromXmlString(xml);
 		}
 
-		private static object CreateHashAlgorithm()
+		private static HashAlgorithm CreateHashAlgorithm()
 		{
 			return SHA1.Create();
 		}
 
-		private static object MapNameToOid(string name)
+		private static string MapNameToOid(string name)
 		{
 			return CryptoConfig.MapNameToOID(name);
 		}
@@ -263,14 +263,6 @@ namespace AssemblyIntegrity
 		}
 
 		#endregion
-	}
-
-	// Reads the bytes of an embedded resource.
-	internal class EmbeddedResourceStream : BinaryReader
-	{
-		internal EmbeddedResourceStream(Stream stream) : base(stream)
-		{
-		}
 	}
 
 	// Names the types that a method depends on, so that they are kept with it.

@@ -21,7 +21,7 @@ namespace AssemblyIntegrity
 			SetUseMachineKeyStore(true);
 			rsaProvider = new RSACryptoServiceProvider();
 
-			string location = (string)GetLocation(GetTypeFromHandle(typeof(IntegrityVerifier).TypeHandle).Assembly);
+			string location = GetLocation(GetTypeFromHandle(typeof(IntegrityVerifier).TypeHandle).Assembly);
 			if (location == null || GetStringLength(location) == 0)
 			{
 				return;
@@ -31,8 +31,8 @@ namespace AssemblyIntegrity
 			string hashOid;
 			try
 			{
-				hashAlgorithm = (HashAlgorithm)CreateHashAlgorithm();
-				hashOid = (string)MapNameToOid("SHA1");
+				hashAlgorithm = CreateHashAlgorithm();
+				hashOid = MapNameToOid("SHA1");
 				if (!FileExists(location))
 				{
 					return;
@@ -48,17 +48,17 @@ namespace AssemblyIntegrity
 			// Decrypt the bundled public key and load it into the RSA provider.
 			try
 			{
-				EmbeddedResourceStream resourceReader = new EmbeddedResourceStream((Stream)GetManifestResourceStream(protectedAssembly, "Mjn0oNXqnjP6uBnpe1.B2IBeAlFHD6cO4SPGH"));
+				BinaryReader resourceReader = new BinaryReader(GetManifestResourceStream(protectedAssembly, "Mjn0oNXqnjP6uBnpe1.B2IBeAlFHD6cO4SPGH"));
 				SetPosition(GetBaseStream(resourceReader), 0L);
-				byte[] encryptedKey = (byte[])ReadResourceBytes(resourceReader, (int)GetStreamLength(GetBaseStream(resourceReader)));
+				byte[] encryptedKey = ReadResourceBytes(resourceReader, (int)GetStreamLength(GetBaseStream(resourceReader)));
 
 				byte[] key = Encoding.ASCII.GetBytes("RESOURCE_KEY_PLACEHOLDER_32BYTES");
 				byte[] iv = Encoding.ASCII.GetBytes("IV_PLACEHOLDER16");
 
-				SymmetricAlgorithm algorithm = (SymmetricAlgorithm)CreateSymmetricAlgorithm();
+				SymmetricAlgorithm algorithm = CreateSymmetricAlgorithm();
 				SetCipherMode(algorithm, CipherMode.CBC);
-				ICryptoTransform decryptor = (ICryptoTransform)CreateDecryptor(algorithm, key, iv);
-				Stream output = (Stream)CreateMemoryStream();
+				ICryptoTransform decryptor = CreateDecryptor(algorithm, key, iv);
+				Stream output = CreateMemoryStream();
 				CryptoStream cryptoStream = new CryptoStream(output, decryptor, CryptoStreamMode.Write);
 				WriteStream(cryptoStream, encryptedKey, 0, encryptedKey.Length);
 				FlushFinalBlock(cryptoStream);
@@ -82,7 +82,7 @@ namespace AssemblyIntegrity
 					byte[] buffer = new byte[65536];
 
 					HashStreamBytes(hashAlgorithm, fileStream, 152u, buffer);
-					bool isPe32 = !(ReadUInt16(reader) == 523);
+					bool isPe32 = ReadUInt16(reader) != 523;
 					int optionalHeaderLength = isPe32 ? 96 : 112;
 
 					SetPosition(fileStream, 152L);
@@ -156,7 +156,7 @@ namespace AssemblyIntegrity
 
 					TransformFinalBlock(hashAlgorithm, new byte[0], 0, 0);
 					SetPosition(fileStream, signatureStart);
-					byte[] signature = (byte[])ReadBytes(reader, (int)signatureSize);
+					byte[] signature = ReadBytes(reader, (int)signatureSize);
 					ReverseBytes(signature);
 					tampered = !VerifyHash(rsaProvider, GetHash(hashAlgorithm), hashOid, signature);
 				}
@@ -168,7 +168,7 @@ namespace AssemblyIntegrity
 
 			if (tampered)
 			{
-				throw new Exception((string)Concat(GetSimpleName(GetAssemblyName(GetTypeFromHandle(typeof(IntegrityVerifier).TypeHandle).Assembly)), " is tampered."));
+				throw new Exception(Concat(GetSimpleName(GetAssemblyName(GetTypeFromHandle(typeof(IntegrityVerifier).TypeHandle).Assembly)), " is tampered."));
 			}
 		}
 	}
